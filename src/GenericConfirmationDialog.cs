@@ -1,0 +1,49 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GenericConfirmationDialog : MonoBehaviour
+{
+    public Button YesButton;
+    public Button NoButton;
+    public Text MessageText;
+
+    /// <summary>
+    /// Write-only property. Each assignment adds a handler that runs once and then clears every
+    /// listener on the Yes button.
+    /// </summary>
+    public Action OnYes
+    {
+        set
+        {
+            YesButton.onClick.AddListener(delegate
+            {
+                value();
+                YesButton.onClick.RemoveAllListeners();
+            });
+        }
+    }
+
+    /// <summary>
+    /// Same one-shot rule for No. Clicking one button does not clear the other button's handler.
+    /// </summary>
+    public Action OnNo
+    {
+        set
+        {
+            NoButton.onClick.AddListener(delegate
+            {
+                value();
+                NoButton.onClick.RemoveAllListeners();
+            });
+        }
+    }
+
+    public string Message
+    {
+        set
+        {
+            MessageText.text = value;
+        }
+    }
+}
