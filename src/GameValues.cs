@@ -108,8 +108,8 @@ public class GameValues : MonoBehaviour
     }
 
     /// <summary>
-    /// Only the dumbness values are applied; the attack and defense branches log the arrays
-    /// currently held.
+    /// Applies the dumbness, attack and defense tables; a string that does not parse is logged and
+    /// the current table kept.
     /// </summary>
     private void HandleRemoteUpdate()
     {
@@ -134,6 +134,7 @@ public class GameValues : MonoBehaviour
         }
         else
         {
+            attackBonus = ab;
             Debug.Log("REMOTE CONFIG: received attack bonus values " + string.Join(", ", new List<float>(attackBonus).ConvertAll(i => i.ToString()).ToArray()));
         }
 
@@ -146,6 +147,7 @@ public class GameValues : MonoBehaviour
         }
         else
         {
+            defenseBonus = db;
             Debug.Log("REMOTE CONFIG: received defense bonus values " + string.Join(", ", new List<float>(defenseBonus).ConvertAll(i => i.ToString()).ToArray()));
         }
     }

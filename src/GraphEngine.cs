@@ -67,7 +67,7 @@ public static class GraphEngine
 
         // initialize distances to infinity, store fromCell
 		foreach (var item in cells)
-            if (item.TerrainType == TerrainType.GRASS)
+            if (item.TerrainType == TerrainType.PLAIN)
             {
                 distances.Add(item, int.MaxValue);
                 fromCell.Add(item, null);

@@ -26,10 +26,13 @@ public class UI : MonoBehaviour
 
         currentTurnLabel = transform.Find("OSD/InfoBanner/CurrentTurnLabel").GetComponent<Text>();
 
-        int units = 0;
         foreach (Army a in Army.Values)
         {
-            units++;
+            UIPlayerTile tile = Instantiate(playerTile);
+            tile.army = a;
+            tile.transform.SetParent(playerTile.transform.parent, false);
+            tile.gameObject.SetActive(true);
+            tiles.Add(tile);
         }
 
         // Refresh only runs on these events, so the label keeps its scene text until the first one

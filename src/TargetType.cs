@@ -1,0 +1,9 @@
+public enum TargetType
+{
+    NONE,
+    ATTACK,
+    OCCUPY,
+    TRANSFER,
+    REINFORCE,
+    BUILD_FORT
+}

@@ -1,0 +1,7 @@
+public enum TerrainType
+{
+    PLAIN,
+    MOUNTAIN,
+    WATER,
+    NOT_SET
+}
