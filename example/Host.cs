@@ -180,8 +180,7 @@ public static class Host
     static string Key(string name)
     {
         KeyCode key;
-        string keyName = name.Length == 1 && char.IsDigit(name[0]) ? "Alpha" + name : name;
-        if (!Enum.TryParse(keyName, true, out key) || !Enum.IsDefined(typeof(KeyCode), key))
+        if (!Enum.TryParse(name, true, out key) || !Enum.IsDefined(typeof(KeyCode), key))
             return "no key " + name;
         Input.SetKey(key, true);
         PlayerLoop.Step(Frame);

@@ -116,7 +116,6 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public float volume = 1f;
-        public AudioClip clip;
 
         public bool isPlaying { get; private set; }
         public AudioClip lastClip { get; private set; }
@@ -124,7 +123,6 @@ namespace UnityEngine
         public void Play()
         {
             isPlaying = true;
-            lastClip = clip;
         }
 
         public void PlayDelayed(float delay)

@@ -94,27 +94,7 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
-        public class ToggleEvent : UnityEvent<bool>
-        {
-        }
-
-        [SerializeField]
-        private bool m_IsOn;
-
-        public ToggleEvent onValueChanged = new ToggleEvent();
-
-        public bool isOn
-        {
-            get { return m_IsOn; }
-            set
-            {
-                if (m_IsOn != value)
-                {
-                    m_IsOn = value;
-                    onValueChanged.Invoke(value);
-                }
-            }
-        }
+        public bool isOn;
     }
 
     public class Dropdown : Selectable
@@ -138,10 +118,9 @@ namespace UnityEngine.UI
 
         public List<OptionData> options = new List<OptionData>();
         public DropdownEvent onValueChanged = new DropdownEvent();
-        public Text captionText;
 
         /// <summary>
-        /// Setting another value shows it and tells the listeners.
+        /// Setting another value tells the listeners.
         /// </summary>
         public int value
         {
@@ -151,7 +130,6 @@ namespace UnityEngine.UI
                 if (m_Value != value)
                 {
                     m_Value = value;
-                    RefreshShownValue();
                     onValueChanged.Invoke(value);
                 }
             }
@@ -161,15 +139,13 @@ namespace UnityEngine.UI
         {
             options.Clear();
             m_Value = 0;
-            RefreshShownValue();
         }
 
+        /// <summary>
+        /// Nothing is drawn, so there is no caption to refresh.
+        /// </summary>
         public void RefreshShownValue()
         {
-            if (captionText)
-            {
-                captionText.text = m_Value < options.Count ? options[m_Value].text : "";
-            }
         }
     }
 }
