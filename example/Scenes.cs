@@ -98,6 +98,7 @@ public static class Scenes
         Make<Score>("Score");
         var sound = Make<SoundController>("SoundController");
         sound.MusicSource = Make<AudioSource>("Music", sound.transform);
+        sound.MusicSource.gameObject.AddComponent<AudioFadeIn>();
         sound.FXSource = Make<AudioSource>("FX", sound.transform);
         sound.WelcomeTune = Clip("WelcomeTune");
         sound.GameWin = Clip("GameWin");
@@ -238,6 +239,8 @@ public static class Scenes
         Make("Smoke1", cell.castleObject.transform, false);
         Make("Smoke2", cell.castleObject.transform, false);
         cell.fortPrefab = Make("Fort", prefabs);
+        foreach (var land in new[] { cell.PlainTile, cell.MountainTile, cell.WaterTile })
+            land.AddComponent<LandCreationAnimator>();
 
         var field = Make("BattleField");
         field.AddComponent<MeshFilter>();
@@ -254,6 +257,7 @@ public static class Scenes
         banner.gameObject.tag = "UnitCountBanner";
         banner.gameObject.AddComponent<Animator>();
         banner.BannerLabel = MakeText("Count", banner.transform, "");
+        banner.BannerLabel.gameObject.AddComponent<CameraFacingLabel>();
         if (smoke)
             Make("Smoke", banner.transform, false);
     }
@@ -276,7 +280,10 @@ public static class Scenes
         score.text = score.gameObject.AddComponent<Text>();
         score.gameObject.SetActive(false);
         label.gameObject.SetActive(false);
-        Make("Nature", tile.transform);
+        var nature = Make<CountRandomizer>("Nature", tile.transform);
+        for (int i = 1; i <= 3; i++)
+            Make<RotationRandomizer>("Tree" + i, nature.transform);
+        Make<RotationRandomizer>("Rock", nature.transform).gameObject.AddComponent<VisibilityRandomizer>();
         Make("Land", tile.transform, true, "Land").AddComponent<MeshRenderer>();
         Make("Flag", tile.transform, true, "Flag").AddComponent<MeshRenderer>();
         return tile;

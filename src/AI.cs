@@ -178,7 +178,7 @@ public class AI {
 			// first candidate found is used.
 			if (fortCandidateCells.Count > 0 && units > 20 && aggressiveness > 0.6f) {
 				GameLogic.MakeFort(fortCandidateCells[0]);
-			} else {
+			} else if (reinforcableCells.Count > 0) {
 				Cell cellToReinforce;
 				// A dumb move reinforces a random cell instead of the top-scored one.
 				if (willMakeDumbMove()) {
@@ -306,7 +306,7 @@ public class AI {
 						var sortedTransferable = new SortedMap<Cell>();
 						var transferrableNeighbors = cell.ListNeighbors(TargetType.TRANSFER);
 						foreach (var neighbor in transferrableNeighbors) {
-							sortedTransferable.Add(neighbor, GraphEngine.ShortestPath(cell, getNextClosestEnemyCastle(), battleField.cellsArray));
+							sortedTransferable.Add(neighbor, GraphEngine.ShortestPath(neighbor, getNextClosestEnemyCastle(), battleField.cellsArray));
 						}
 
 						if (sortedTransferable.Count > 0) {

@@ -10,7 +10,7 @@ public class GenericConfirmationDialog : MonoBehaviour
 
     /// <summary>
     /// Write-only property. Each assignment adds a handler that runs once and then clears every
-    /// listener on the Yes button.
+    /// listener on both buttons, so either answer ends the question.
     /// </summary>
     public Action OnYes
     {
@@ -20,12 +20,13 @@ public class GenericConfirmationDialog : MonoBehaviour
             {
                 value();
                 YesButton.onClick.RemoveAllListeners();
+                NoButton.onClick.RemoveAllListeners();
             });
         }
     }
 
     /// <summary>
-    /// Same one-shot rule for No. Clicking one button does not clear the other button's handler.
+    /// Same one-shot rule for No.
     /// </summary>
     public Action OnNo
     {
@@ -34,6 +35,7 @@ public class GenericConfirmationDialog : MonoBehaviour
             NoButton.onClick.AddListener(delegate
             {
                 value();
+                YesButton.onClick.RemoveAllListeners();
                 NoButton.onClick.RemoveAllListeners();
             });
         }

@@ -81,8 +81,8 @@ public class UI : MonoBehaviour
 
     private void Update()
     {
-        // We don't want to skip turns while the game is paused
-        nextTurnButton.interactable = Time.timeScale == 1f;
+        // We don't want to skip turns while the game is paused, nor during the enemies' turn
+        nextTurnButton.interactable = Time.timeScale == 1f && gameLogic.CurrentTurn != GameLogic.Turn.ENEMY_MOVE;
     }
 
     private void NextTurn()

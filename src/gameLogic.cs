@@ -264,12 +264,13 @@ public class GameLogic : MonoBehaviour
             {
                 targetCell.OccupyingArmy.totalCells--;
                 targetCell.OccupyingArmy.totalUnits -= targetCell.Units;
+                targetCell.Units = 0;
             }
 
             targetCell.OccupyingArmy = sourceCell.OccupyingArmy;
             targetCell.OccupyingArmy.totalCells++;
-            // Same rule as a transfer: at most 5 on the target and one unit stays behind. Target
-            // units were already removed from the previous owner's totals.
+            // Same rule as a transfer: at most 5 on the target and one unit stays behind. The beaten
+            // defenders were removed from the previous owner's totals and the target emptied above.
             var unitsToOccupy = Mathf.Min(sourceCell.Units - 1, 5 - targetCell.Units);
             sourceCell.Units -= unitsToOccupy;
             targetCell.Units = unitsToOccupy;

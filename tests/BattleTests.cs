@@ -72,6 +72,7 @@ public class BattleTests
         Play.Run("click NextTurnButton");
         Assert.Equal("round #1\nwaiting for opponents...", Text("CurrentTurnLabel"));
         Assert.True(spinner.activeSelf);
+        Assert.Equal("NextTurnButton is not interactable\n", Play.Run("click NextTurnButton"));
         Play.Run("wait 10");
         Assert.Equal("round #2\n1 reinforcement", Text("CurrentTurnLabel"));
         Assert.False(spinner.activeSelf);
@@ -98,16 +99,17 @@ public class BattleTests
         UnityEngine.Random.InitState(1);
         Play.Run("click NextTurnButton", "wait 10");
         Assert.Equal("round #2\n21 reinforcements", Text("CurrentTurnLabel"));
-        Play.Tap(land[1]);
-        Assert.Equal("Build a fort\non this cell?", Text("Message"));
-        Play.Run("click Yes");
-        Assert.True(land[1].IsFort);
         Play.Tap(land[2]);
+        Assert.Equal("Build a fort\non this cell?", Text("Message"));
         Play.Run("click No");
         Assert.Null(GameObject.Find("GenericMenu"));
         Play.Tap(land[2]);
         Play.Run("key Escape");
-        Assert.False(land[2].IsFort || GameObject.Find("GenericMenu"));
+        Assert.Null(GameObject.Find("GenericMenu"));
+        Play.Tap(land[1]);
+        Play.Run("click Yes");
+        Assert.True(land[1].IsFort);
+        Assert.False(land[2].IsFort);
         Assert.Equal(11, GameLogic.Instance.Reinforcements);
         Play.Tap(land[3]);
         Assert.Equal(2, land[3].Units);
@@ -178,10 +180,36 @@ public class BattleTests
         UnityEngine.Random.InitState(1);
         Play.Run("click NextTurnButton", "wait 10");
         Assert.All(Army.Enemies, a => Assert.True(a.totalCells > 1 && a.totalUnits == 5));
+        // B's cells are all filled to 5, so it has reinforcements and nowhere to place them.
+        foreach (var cell in BattleField.Instance.cellsArray.Where(c => c.OccupyingArmy == Army.ENEMY))
+        {
+            Army.ENEMY.totalUnits += 5 - cell.Units;
+            cell.Units = 5;
+        }
+        int full = Army.ENEMY.totalUnits;
         Play.Run("click NextTurnButton", "click NextTurnButton", "wait 10");
-        Assert.All(Army.Enemies, a => Assert.True(a.totalUnits > 5));
+        Assert.True(Army.ENEMY.totalUnits <= full && Army.ENEMY2.totalUnits > 5);
+        Assert.StartsWith("round #3\n", Text("CurrentTurnLabel"));
         Play.Battle(2, 0, 0);
         Assert.Null(GameObject.Find("FollowAction"));
+    }
+
+    // A 5-unit B cell far from B's castle, ringed by 1-unit B cells: its units move towards A's castle.
+    [Fact]
+    public void EnemyTransfersHeadForTheNextEnemyCastle()
+    {
+        Start(0, 0, 0);
+        var cells = BattleField.Instance.cellsArray;
+        Func<Cell, int> path = c => GraphEngine.ShortestPath(c, Army.PLAYER.Castle, cells);
+        var source = cells.First(c => c.Neighbors.Count() == 6
+            && c.Neighbors.Append(c).All(n => Plain(n) && n.OccupyingArmy == Army.NONE && n.distancesToCastles[Army.ENEMY] > 4)
+            && path(c.Neighbors.First()) > c.Neighbors.Min(path));
+        var nearest = source.Neighbors.OrderBy(path).First();
+        foreach (var n in source.Neighbors)
+            Give(n, Army.ENEMY, 1);
+        Give(source, Army.ENEMY, 5);
+        Play.Run("click NextTurnButton", "wait 10");
+        Assert.Equal((1, 5), (source.Units, nearest.Units));
     }
 
     [Fact]
@@ -253,5 +281,32 @@ public class BattleTests
         Play.Tap(cell);
         Assert.Equal("5", Part(cell, "Army/Banner/Count").GetComponent<Text>().text);
         Assert.Equal("+1", Part(cell, "Army/NewUnits").GetComponent<Text>().text);
+    }
+
+    [Fact]
+    public void DecorationsRiseTurnFaceTheCameraAndFadeIn()
+    {
+        Play.MainMenu();
+        Play.Run("click NewGameButton");
+        while (BattleField.Instance == null || BattleField.Instance.cellsArray == null)
+            Play.Run("wait 0");
+        var cells = BattleField.Instance.cellsArray;
+        Assert.Contains(cells, c => c.transform.GetChild(0).localPosition.y < 0);
+        var music = GameObject.Find("Music").GetComponent<AudioSource>();
+        float volume = music.volume;
+        Play.Run("click DismissButton", "wait 1");
+        Assert.All(cells, c => Assert.Equal(Vector3.zero, c.transform.GetChild(0).localPosition));
+        var nature = cells.Where(c => Plain(c) && !c.IsCastle).Select(c => Part(c, "Nature").transform).ToList();
+        Assert.True(nature.Select(t => Enumerable.Range(0, 4).Count(i => t.GetChild(i).gameObject.activeSelf)).Distinct().Count() > 1);
+        Assert.True(nature.Select(t => t.GetChild(0).forward.x).Distinct().Count() > 1);
+        var label = Army.PLAYER.Castle.transform.Find("Plain/Castle/Banner/Count");
+        Assert.True(label.forward == UnityEngine.Camera.main.transform.forward);
+        Assert.True(volume < music.volume && music.volume < 0.1f);
+        Play.Run("key Escape");
+        volume = music.volume;
+        Play.Run("wait 1");
+        Assert.Equal(volume, music.volume);
+        Play.Run("click ResumeButton", "wait 1");
+        Assert.True(music.volume > volume);
     }
 }

@@ -81,11 +81,11 @@ public class RuleTests
     public void ConquestTakesTheCellAndMovesTheSurvivorsIn()
     {
         Play.Battle(1, 0, 0, 3);
-        Cell source = Own(5, 1, Army.PLAYER, 5), target = Own(5, 2, Army.ENEMY, 1);
-        UnityEngine.Random.InitState(0);
+        Cell source = Own(5, 1, Army.PLAYER, 5), target = Own(5, 2, Army.ENEMY, 3);
+        UnityEngine.Random.InitState(6);
         Assert.True(GameLogic.Attack(source, target));
         Assert.Equal((1, "A", 4), (source.Units, target.OccupyingArmy.Name, target.Units));
-        Assert.Equal((1, 5, 3), (Army.ENEMY.totalCells, Army.ENEMY.totalUnits, Army.PLAYER.totalCells));
+        Assert.Equal((1, 5, 3, 10), (Army.ENEMY.totalCells, Army.ENEMY.totalUnits, Army.PLAYER.totalCells, Army.PLAYER.totalUnits));
     }
 
     [Fact]

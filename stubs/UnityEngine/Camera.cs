@@ -103,7 +103,8 @@ namespace UnityEngine
             var q = Vector3.Cross(t, edge1);
             float v = Vector3.Dot(ray.direction, q) / det;
             distance = Vector3.Dot(edge2, q) / det;
-            return u >= 0 && v >= 0 && u + v <= 1 && distance >= 0;
+            // A small tolerance, so that a ray through a shared edge or corner hits, as in Unity.
+            return u >= -1e-4f && v >= -1e-4f && u + v <= 1 + 1e-4f && distance >= 0;
         }
     }
 

@@ -19,8 +19,8 @@ namespace UnityEngine
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
         /// <summary>
-        /// Runs one frame of the given length: pending Starts, FixedUpdate, Update, coroutines,
-        /// destroys, then a pending scene load.
+        /// Runs one frame of the given length: pending Starts, FixedUpdate (not while time is
+        /// stopped), Update, coroutines, destroys, then a pending scene load.
         /// </summary>
         public static void Step(float seconds)
         {
@@ -40,7 +40,7 @@ namespace UnityEngine
                     }
                 }
             }
-            foreach (var message in new[] { "FixedUpdate", "Update" })
+            foreach (var message in Time.timeScale > 0f ? new[] { "FixedUpdate", "Update" } : new[] { "Update" })
             {
                 foreach (var script in Scripts().Where(s => s.started))
                 {
