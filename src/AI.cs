@@ -262,7 +262,7 @@ public class AI {
 							var surroundingArmiesSize = GameLogic.getSurroundingArmySize(cell, otherArmy);
 
 							if (surroundingArmiesSize > cell.Units) {
-								score = 0;
+								continue; // the endangered castle keeps its units: no candidate
                             }
 
 						}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
+using System.Globalization;
 
 public class GameValues : MonoBehaviour
 {
@@ -161,7 +162,7 @@ public class GameValues : MonoBehaviour
         float[] value;
         try
         {
-            value = array.Split(';').ToList().ConvertAll(float.Parse).ToArray();
+            value = array.Split(';').ToList().ConvertAll(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
         }
         catch (FormatException)
         {

@@ -83,6 +83,9 @@ public static class GraphEngine
             openList.Sort((x,y) => distances[x].CompareTo(distances[y]));
 
             var current = openList[0];  // node in openList having the lowest distance value
+            // the rest of the open cells, the target included, cannot be reached
+            if (distances[current] == int.MaxValue)
+                break;
 
             // we're done!
             if (current == targetCell)
@@ -111,7 +114,7 @@ public static class GraphEngine
             foreach (var item in current.Neighbors)
             {
                 // calculate the possible new distance to that cell
-                var cellDistance = distances[current] + heuristic(item, targetCell);
+                var cellDistance = distances[current] + 1;
                 // if the cell isn't open yet (so we would be moving around in a circle) or we found a shorter path to it)
                 if (distances.ContainsKey(item) && cellDistance < distances[item])
                 {
@@ -125,8 +128,7 @@ public static class GraphEngine
 		sw.Stop();
 
         path = new List<Cell>();
-        // Reached when the target is absent from the grass set, since the loop then drains every
-        // open cell.
+        // Reached when the target is absent from the plain set or cut off from the start.
         return int.MaxValue;  // not reached target, so return length "∞"
     }
 

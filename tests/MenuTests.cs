@@ -1,4 +1,5 @@
 // Main menu, sound settings, in-game menu, remote settings, editor keys and post-processing, played through the host.
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -115,8 +116,11 @@ public class MenuTests
     public void RemoteSettingsChangeTablesAndRefuseBadValues()
     {
         Play.Battle(0, 0, 0);
+        var culture = CultureInfo.CurrentCulture;
         try
         {
+            // Remote values use a dot, also where the device's locale writes a comma.
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
             RemoteSettings.Set("AI_Dumbness", "0.5;0.4;0.3");
             RemoteSettings.Set("Attack_bonus", "2;1;0");
             RemoteSettings.Set("Defense_bonus", "3;2;1");
@@ -135,6 +139,7 @@ public class MenuTests
         }
         finally
         {
+            CultureInfo.CurrentCulture = culture;
             RemoteSettings.Set("AI_Dumbness", "0.1;0.05;0");
             RemoteSettings.Set("Attack_bonus", "1;0;-1");
             RemoteSettings.Set("Defense_bonus", "1;0;0");

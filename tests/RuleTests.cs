@@ -171,6 +171,12 @@ public class RuleTests
         Assert.Equal(3, GraphEngine.ShortestPath(start, target, BattleField.Instance.cellsArray, out path));
         Assert.Equal(target, path.Last());
         Assert.DoesNotContain(start, path);
+        // A plain corner ringed by mountain and water is out of reach.
+        Play.Battle(1, 0, 0, 9);
+        Assert.Equal(int.MaxValue, GraphEngine.ShortestPath(Army.PLAYER.Castle, Play.Cell(9, 9), BattleField.Instance.cellsArray));
+        // Where routes differ, the count is the fewest steps (11), not the route nearest the target (12).
+        Play.Battle(1, 2, 2, 4);
+        Assert.Equal(11, GraphEngine.ShortestPath(Army.PLAYER.Castle, Play.Cell(13, 18), BattleField.Instance.cellsArray));
     }
 
     [Fact]
