@@ -161,7 +161,7 @@ public class BattleField : MonoBehaviour
         if (gameLogic.CurrentPlayingArmy == Army.PLAYER)
         {
             var cells = GraphEngine.GetAllCells(Army.PLAYER, cellsArray);
-            var allCells = true;
+            var noMovesLeft = true;
             foreach (var cell in cells)
             {
                 bool available;
@@ -180,12 +180,12 @@ public class BattleField : MonoBehaviour
 
                 if (available)
                 {
-                    allCells = false;
+                    noMovesLeft = false;
                     break;
                 }
             }
 
-            if (allCells)
+            if (noMovesLeft)
             {
                 OnNoMorePlayerMoves(this, null);
             }
@@ -240,23 +240,23 @@ public class BattleField : MonoBehaviour
     {
         foreach (HexDirection direction in Enum.GetValues(typeof(HexDirection)))
         {
-            var randomNeighbor = cell.GetNeighbor(direction);
-            if (randomNeighbor != null)
+            var neighbor = cell.GetNeighbor(direction);
+            if (neighbor != null)
             {
-				TargetType targetType = GameLogic.getTargetType(cell, randomNeighbor);
-                randomNeighbor.setTargetType(targetType);
+				TargetType targetType = GameLogic.getTargetType(cell, neighbor);
+                neighbor.setTargetType(targetType);
                 if (targetType == TargetType.ATTACK)
                 {
-					int kills, units;
-					float percentage;
+					int attackScore, defenseScore;
+					float successProbability;
 					// The last two arguments say whether the attacker and the defender belong to
 					// the player.
-					GameLogic.ComputeAttackValues(cell.Units, randomNeighbor.Units, randomNeighbor.IsCastle, randomNeighbor.IsFort, out units, out kills, out percentage, cell.OccupyingArmy == Army.PLAYER, randomNeighbor.OccupyingArmy == Army.PLAYER);
-                    randomNeighbor.SetAttackScore(percentage);
+					GameLogic.ComputeAttackValues(cell.Units, neighbor.Units, neighbor.IsCastle, neighbor.IsFort, out attackScore, out defenseScore, out successProbability, cell.OccupyingArmy == Army.PLAYER, neighbor.OccupyingArmy == Army.PLAYER);
+                    neighbor.SetAttackScore(successProbability);
                 }
                 else
                 {
-                    randomNeighbor.SetAttackScore(-1);
+                    neighbor.SetAttackScore(-1);
                 }
             }
         }

@@ -390,19 +390,19 @@ public class Cell : MonoBehaviour
 
     public Cell RandomNeighbor(TargetType targetType = TargetType.NONE)
     {
-        List<Cell> avaiableNeighbors = new List<Cell>();
+        List<Cell> availableNeighbors = new List<Cell>();
         foreach (Cell neighbor in Neighbors)
         {
             // With NONE as the filter every existing neighbour qualifies; otherwise only
             // neighbours of that target type. Returns null when none qualify.
             if (targetType == TargetType.NONE || GameLogic.getTargetType(this, neighbor) == targetType)
-                avaiableNeighbors.Add(neighbor);
+                availableNeighbors.Add(neighbor);
         }
 
         Cell targetNeighbor = null;
 
-        if (avaiableNeighbors.Count > 0)
-            targetNeighbor = avaiableNeighbors[UnityEngine.Random.Range(0, avaiableNeighbors.Count)];
+        if (availableNeighbors.Count > 0)
+            targetNeighbor = availableNeighbors[UnityEngine.Random.Range(0, availableNeighbors.Count)];
 
         return targetNeighbor;
     }

@@ -16,17 +16,17 @@ public class CountRandomizer : MonoBehaviour
 			maxCount = int.MaxValue;
 
 		// randomly select elements
-		int x = Random.Range(minCount, Mathf.Min(transform.childCount, maxCount));
-		// Draws until enough inactive children are hit; x is below the child count, so the loop
-		// ends.
-		while (x > 0)
+		int count = Random.Range(minCount, Mathf.Min(transform.childCount, maxCount));
+		// Draws until enough inactive children are hit; count is below the child count, so the
+		// loop ends.
+		while (count > 0)
 		{
-			int y = Random.Range(0, transform.childCount);
-			var go = transform.GetChild(y).gameObject;
+			int index = Random.Range(0, transform.childCount);
+			var go = transform.GetChild(index).gameObject;
 			if (!go.activeSelf)
 			{
 				go.SetActive(true);
-				x--;
+				count--;
 			}
 		}
 	}

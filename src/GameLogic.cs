@@ -296,24 +296,24 @@ public class GameLogic : MonoBehaviour
 
             // The attacker keeps what survives the defense roll, never fewer than 1; the defender
             // keeps what survives the attack roll, and 0 means the cell is taken.
-            int attackUnitsLost = Mathf.Max(sourceCell.Units - defenseScore, 1);
-            int defenseUnitsLoss = Mathf.Max(targetCell.Units - attackScore, 0);
+            int attackersLeft = Mathf.Max(sourceCell.Units - defenseScore, 1);
+            int defendersLeft = Mathf.Max(targetCell.Units - attackScore, 0);
 
             // Every attack costs the defender at least one unit, even when the attacker loses all
             // but one.
-            if (attackUnitsLost == 1 && defenseUnitsLoss == 0) //A fail attack takes at least 1 unit in defending cell
+            if (attackersLeft == 1 && defendersLeft == 0) //A fail attack takes at least 1 unit in defending cell
             {
-                defenseUnitsLoss = 1;
+                defendersLeft = 1;
             }
 
-            var attackUnitsBalance = sourceCell.Units - attackUnitsLost;
-            var defenseUnitsBalance = targetCell.Units - defenseUnitsLoss;
+            var attackersLost = sourceCell.Units - attackersLeft;
+            var defendersLost = targetCell.Units - defendersLeft;
 
-            sourceCell.OccupyingArmy.totalUnits -= attackUnitsBalance;
-            sourceCell.Units = attackUnitsLost;
-            sourceCell.BroadcastMessage("UnitsChanged", -attackUnitsBalance);
+            sourceCell.OccupyingArmy.totalUnits -= attackersLost;
+            sourceCell.Units = attackersLeft;
+            sourceCell.BroadcastMessage("UnitsChanged", -attackersLost);
 
-            if (defenseUnitsLoss == 0) //Victory can occupy
+            if (defendersLeft == 0) //Victory can occupy
             {
                 if (!sourceCell.IsFoggy || !targetCell.IsFoggy)
                 {
@@ -322,7 +322,7 @@ public class GameLogic : MonoBehaviour
 
                 if (sourceCell.OccupyingArmy == Army.PLAYER)
                 {
-                    Score.Instance.BattleWon(defenseUnitsBalance, targetCell.IsCastle);
+                    Score.Instance.BattleWon(defendersLost, targetCell.IsCastle);
                 }
 
                 // Capturing an army's castle wipes that army before the occupation, so its freed
@@ -348,11 +348,11 @@ public class GameLogic : MonoBehaviour
                 {
                     SoundController.Instance.PlayBattleLost();
                 }
-                targetCell.OccupyingArmy.totalUnits -= defenseUnitsBalance;
-                targetCell.Units = defenseUnitsLoss;
+                targetCell.OccupyingArmy.totalUnits -= defendersLost;
+                targetCell.Units = defendersLeft;
                 sourceCell.StartSmoke();
-                targetCell.BroadcastMessage("UnitsChanged", -defenseUnitsBalance);
-                Debug.Log("Defeat! Attacker lost " + attackUnitsBalance + " units and defender lost " + defenseUnitsBalance);
+                targetCell.BroadcastMessage("UnitsChanged", -defendersLost);
+                Debug.Log("Defeat! Attacker lost " + attackersLost + " units and defender lost " + defendersLost);
             }
 
             sourceCell.IsActionable = false;

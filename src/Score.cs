@@ -151,12 +151,12 @@ public class Score : MonoBehaviour
     /// </summary>
     public static int GetHighscore(string key)
     {
-        int x = int.MaxValue;
+        int highscore = int.MaxValue;
         if (PlayerPrefs.HasKey(key))
         {
-            x = PlayerPrefs.GetInt(key);
+            highscore = PlayerPrefs.GetInt(key);
         }
-        return x;
+        return highscore;
     }
 
     public static void Clear()
