@@ -156,7 +156,7 @@ public class BattleField : MonoBehaviour
     /// Runs its checks before the first yield. When no player cell can take a reinforcement or has
     /// units ready, OnNoMorePlayerMoves is raised, so it needs a subscriber.
     /// </summary>
-    IEnumerator<Cell> CheckForPossiblePlayerMovesRoutine()
+    IEnumerator CheckForPossiblePlayerMovesRoutine()
     {
         if (gameLogic.CurrentPlayingArmy == Army.PLAYER)
         {
@@ -194,8 +194,7 @@ public class BattleField : MonoBehaviour
     }
 
 	public void Select(Cell cell) {
-        // class terrain 0 is land
-		if (cell.TerrainType == 0) {
+		if (cell.TerrainType == TerrainType.PLAIN) {
 			// Clears without notifying, because OnCellSelected is raised once below.
 			CancelSelection(false);
 			if (gameLogic.CurrentTurn == GameLogic.Turn.PLAYER_MOVE)

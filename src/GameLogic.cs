@@ -396,7 +396,7 @@ public class GameLogic : MonoBehaviour
 
         // For example 3 attackers against 2 defenders give (4*3 - 6) / 12 = 0.5. This figure is
         // only displayed, while the outcome comes from the rolls below.
-        successProbability = (float)((totalSourceUnits + 1) * (totalTargetUnits + 1) - (totalTargetUnits * 3)) / (float)((totalSourceUnits + 1) * (totalTargetUnits + 1));
+        successProbability = (float)((totalSourceUnits + 1) * (totalTargetUnits + 1) - (totalTargetUnits * 3)) / ((totalSourceUnits + 1) * (totalTargetUnits + 1));
         // Rolls are repeated until at least one side scores above zero, so a 0-0 draw never
         // happens.
         while (attackScore == 0 && defenseScore == 0)

@@ -21,8 +21,7 @@ public class UI : MonoBehaviour
     {
         gameLogic = GameLogic.Instance;
 
-        Button btn = nextTurnButton.GetComponent<Button>();
-        btn.onClick.AddListener(NextTurn);
+        nextTurnButton.onClick.AddListener(NextTurn);
 
         currentTurnLabel = transform.Find("OSD/InfoBanner/CurrentTurnLabel").GetComponent<Text>();
 
