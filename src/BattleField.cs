@@ -112,6 +112,7 @@ public class BattleField : MonoBehaviour
                 GameLogic.MakeFort(targetCell);
                 // The fort's cost of 10 reinforcements is taken only after Yes is chosen.
                 gameLogic.Reinforcements -= 10;
+                gameLogic.OnReinforcementPlaced(BattleField.Instance, null);
                 checkForEndOfReinforcementsTurn(targetCell);
 
 				Analytics.CustomEvent("menu_build_fort_btn_yes");

@@ -110,7 +110,8 @@ public class BattleTests
         Play.Run("click Yes");
         Assert.True(land[1].IsFort);
         Assert.False(land[2].IsFort);
-        Assert.Equal(11, GameLogic.Instance.Reinforcements);
+        Assert.Equal("round #2\n11 reinforcements", Text("CurrentTurnLabel"));
+        Assert.False(land[1].targetTypeLabel.gameObject.activeSelf);
         Play.Tap(land[3]);
         Assert.Equal(2, land[3].Units);
         Assert.Equal("round #2\n10 reinforcements", Text("CurrentTurnLabel"));
