@@ -14,9 +14,11 @@ public class Score : MonoBehaviour
 
     void Awake()
     {
-        // Only the first instance survives and keeps its counters across scene loads.
+        // Only the first instance survives scene loads; a later scene's copy clears its counters
+        // for the new game.
         if (FindObjectsOfType(GetType()).Length > 1)
         {
+            Instance.castlesDestroyed = Instance.unitsDestroyedScore = Instance.battleScore = 0;
             Destroy(gameObject);
         }
         else

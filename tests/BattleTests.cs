@@ -234,9 +234,13 @@ public class BattleTests
     {
         Play.Battle(0, 0, 1, 1, true);
         Func<string> tiles = () => string.Join("|", UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.name == "Army").Select(t => t.text));
-        Assert.Equal("[A]\n5 - 1\n" + Score.Instance.TotalScore + "|[B]\n5 - 1|[C]\n5 - 1", tiles());
+        Assert.Equal("[A]\n5 - 1\n6|[B]\n5 - 1|[C]\n5 - 1", tiles());
         Play.Run("key c");
         Assert.EndsWith("|[B]\nX|[C]\n5 - 1", tiles());
+        // A won castle battle, then a new game: its score starts again from its own army and land.
+        Score.Instance.BattleWon(3, true);
+        Play.Run("key Escape", "click RestartButton");
+        Assert.StartsWith("[A]\n5 - 1\n6|", tiles());
     }
 
     [Fact]
