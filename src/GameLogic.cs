@@ -335,7 +335,7 @@ public class GameLogic : MonoBehaviour
 
                 Occupy(sourceCell, targetCell);
 
-                Debug.Log("Victory! Invading with " + (sourceCell.Units - 1) + " units");
+                Debug.Log("Victory! Invading with " + targetCell.Units + " units");
                 // Occupy leaves the attacker's survivors minus one on the target; the attack
                 // counts as continuing only if more than 1 arrived.
                 result = targetCell.Units > 1;
