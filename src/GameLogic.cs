@@ -299,8 +299,8 @@ public class GameLogic : MonoBehaviour
             int attackersLeft = Mathf.Max(sourceCell.Units - defenseScore, 1);
             int defendersLeft = Mathf.Max(targetCell.Units - attackScore, 0);
 
-            // Every attack costs the defender at least one unit, even when the attacker loses all
-            // but one.
+            // An attacker left with one unit has none to move in, so the defender then keeps at
+            // least one unit and the cell is not taken.
             if (attackersLeft == 1 && defendersLeft == 0) //A fail attack takes at least 1 unit in defending cell
             {
                 defendersLeft = 1;
