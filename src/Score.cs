@@ -14,21 +14,20 @@ public class Score : MonoBehaviour
 
     void Awake()
     {
-        // Only the first instance survives scene loads; a later scene's copy clears its counters
-        // for the new game.
+        // Only the first instance survives scene loads; every scene's copy clears the surviving
+        // counters for the new game.
         if (FindObjectsOfType(GetType()).Length > 1)
         {
-            Instance.castlesDestroyed = Instance.unitsDestroyedScore = Instance.battleScore = 0;
             Destroy(gameObject);
         }
         else
         {
             Instance = this;
 
-            castlesDestroyed = unitsDestroyedScore = battleScore = 0;
-
             DontDestroyOnLoad(gameObject);
         }
+
+        Instance.castlesDestroyed = Instance.unitsDestroyedScore = Instance.battleScore = 0;
     }
 
     public void BattleWon(int unitsDestroyed, bool isCastle)
